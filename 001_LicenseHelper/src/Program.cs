@@ -13,6 +13,8 @@ namespace LicenseHelper
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            Utilities.GetRegistrySettings();
+            Utilities.GetLicenseInformation();
             Application.Run(new TrialReminderForm());
         }
     }
