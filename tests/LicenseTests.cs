@@ -1,6 +1,5 @@
 using System;
 using System.Security.Cryptography;
-using System.Windows.Forms;
 using LicenseHelper;
 using Microsoft.Win32;
 using Xunit;
@@ -12,13 +11,18 @@ namespace AudioOutlook.Tests
     /// <summary>
     /// L1-L3: the trial record and the reminder, each test from a deleted registry key.
     /// </summary>
-    public class LicenseTests
+    public class LicenseTests : IDisposable
     {
         #region Helpers
 
         public const string ProductKey = @"Software\ZalvaVan\AudioOutlook";
 
         public LicenseTests()
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(ProductKey, false);
+        }
+
+        public void Dispose()
         {
             Registry.CurrentUser.DeleteSubKeyTree(ProductKey, false);
         }
