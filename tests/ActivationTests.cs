@@ -33,7 +33,7 @@ namespace AudioOutlook.Tests
         /// <summary>
         /// Runs the action and gives back the text of the first message box it shows, closing it.
         /// </summary>
-        public static string ShownMessage(Action action)
+        internal static string ShownMessage(Action action)
         {
             string text = null;
             using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 })
@@ -54,6 +54,36 @@ namespace AudioOutlook.Tests
             return text;
         }
 
+        /// <summary>
+        /// Runs the action with the stand-in browser registered, and gives back the addresses that
+        /// the browser was started on.
+        /// </summary>
+        internal static string OpenedAddresses(Action action)
+        {
+            string log = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("BROWSER_LOG", log);
+            RegistryKey command = Registry.ClassesRoot.CreateSubKey(@"htmlfile\shell\open\command");
+            object registered = command.GetValue(null);
+            command.SetValue(null, "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser.sh") + "\" %1");
+            try
+            {
+                action();
+                for (int i = 0; i < 100 && new FileInfo(log).Length == 0; i++)
+                {
+                    Thread.Sleep(100);
+                }
+                return File.ReadAllText(log);
+            }
+            finally
+            {
+                if (registered != null)
+                {
+                    command.SetValue(null, registered);
+                }
+                File.Delete(log);
+            }
+        }
+
         internal static void Click(Form form, string button)
         {
             ((Button)form.Controls.Find(button, true)[0]).PerformClick();
@@ -66,32 +96,11 @@ namespace AudioOutlook.Tests
         [Fact]
         public void BuyNowStartsTheBrowserOnTheShopAndCloses()
         {
-            string log = Path.GetTempFileName();
-            Environment.SetEnvironmentVariable("BROWSER_LOG", log);
-            RegistryKey command = Registry.ClassesRoot.CreateSubKey(@"htmlfile\shell\open\command");
-            object registered = command.GetValue(null);
-            command.SetValue(null, "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser.sh") + "\" %1");
-            try
-            {
-                TrialReminderForm form = new TrialReminderForm();
-                form.Show();
-                Click(form, "cmdBuy");
+            TrialReminderForm form = new TrialReminderForm();
+            form.Show();
 
-                Assert.True(form.IsDisposed);
-                for (int i = 0; i < 100 && new FileInfo(log).Length == 0; i++)
-                {
-                    Thread.Sleep(100);
-                }
-                Assert.StartsWith("https://order.shareit.com/cart/add?vendorid=VENDOR_ID", File.ReadAllText(log));
-            }
-            finally
-            {
-                if (registered != null)
-                {
-                    command.SetValue(null, registered);
-                }
-                File.Delete(log);
-            }
+            Assert.StartsWith("https://order.shareit.com/cart/add?vendorid=VENDOR_ID", OpenedAddresses(() => Click(form, "cmdBuy")));
+            Assert.True(form.IsDisposed);
         }
 
         #endregion L4 buy now
