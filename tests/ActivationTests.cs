@@ -179,7 +179,11 @@ namespace AudioOutlook.Tests
             }
             finally
             {
-                server.Kill();
+                // A stand-in that was already running answers in its place, and this one has ended.
+                if (!server.HasExited)
+                {
+                    server.Kill();
+                }
             }
         }
 
