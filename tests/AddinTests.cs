@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -66,15 +65,15 @@ namespace AudioOutlook.Tests
             get { return (string)typeof(AddinModule).GetField("file", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(module); }
         }
 
+        private ADXOutlookAppEvents Events
+        {
+            get { return module.GetContainer().Components.OfType<ADXOutlookAppEvents>().Single(); }
+        }
+
         private void Load(object item)
         {
             outlook.CurrentInspector = new PlainInspector(item);
-            module.GetContainer().Components.OfType<ADXOutlookAppEvents>().Single().RaiseItemLoad(item);
-        }
-
-        private void Send(object item)
-        {
-            module.GetContainer().Components.OfType<ADXOutlookAppEvents>().Single().RaiseItemSend(item);
+            Events.RaiseItemLoad(item);
         }
 
         private void Record()
@@ -249,7 +248,7 @@ namespace AudioOutlook.Tests
                 Load(item);
                 Record();
                 byte[] recording = File.ReadAllBytes(Recording);
-                Send(item);
+                Events.RaiseItemSend(item);
 
                 PlainAttachment attachment = (PlainAttachment)item.Attachments.Cast<Attachment>().Single();
                 Assert.Equal("audio.wav", attachment.DisplayName);
@@ -262,7 +261,7 @@ namespace AudioOutlook.Tests
         {
             PlainMailItem mail = new PlainMailItem(true);
             Load(mail);
-            Send(mail);
+            Events.RaiseItemSend(mail);
 
             Assert.Equal(0, mail.Attachments.Count);
         }
