@@ -27,17 +27,12 @@ namespace AudioOutlook.Tests
         private readonly PlainApplication outlook = new PlainApplication();
         private readonly AddinModule module;
         private readonly string input = Path.GetTempFileName();
-        private readonly byte[] spoken;
+        private byte[] spoken;
 
         public AddinTests()
         {
             Registry.CurrentUser.DeleteSubKeyTree(LicenseTests.ProductKey, false);
-            // 0.3 s of a rising saw at 44.1 kHz, mono, 16 bits: what the add-in asks the microphone for.
-            spoken = Enumerable.Range(0, 13230).SelectMany(i => BitConverter.GetBytes((short)(i * 7))).ToArray();
-            using (WaveFileWriter writer = new WaveFileWriter(input, new WaveFormat(44100, 1)))
-            {
-                writer.Write(spoken, 0, spoken.Length);
-            }
+            Speak(13230);
             Environment.SetEnvironmentVariable("AUDIO_INPUT", input);
             module = new AddinModule { HostApplication = outlook };
             module.RaiseAddinStartupComplete();
@@ -76,10 +71,23 @@ namespace AudioOutlook.Tests
             Events.RaiseItemLoad(item);
         }
 
-        private void Record()
+        /// <summary>
+        /// Puts so many samples of a rising saw at 44.1 kHz, mono, 16 bits (what the add-in asks the
+        /// microphone for) in the microphone's input.
+        /// </summary>
+        private void Speak(int samples)
+        {
+            spoken = Enumerable.Range(0, samples).SelectMany(i => BitConverter.GetBytes((short)(i * 7))).ToArray();
+            using (WaveFileWriter writer = new WaveFileWriter(input, new WaveFormat(44100, 1)))
+            {
+                writer.Write(spoken, 0, spoken.Length);
+            }
+        }
+
+        private void Record(int milliseconds = 700)
         {
             Button("Record").Click();
-            Thread.Sleep(700);
+            Thread.Sleep(milliseconds);
             Button("Stop").Click();
         }
 
@@ -206,16 +214,15 @@ namespace AudioOutlook.Tests
             Environment.SetEnvironmentVariable("ALSA_CONFIG_PATH", "/usr/share/alsa/alsa.conf:" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "alsa-speaker.conf"));
             Assert.Equal("No audio available", ActivationTests.ShownMessage(() => Button("Play").Click()));
 
+            // 1.5 s: Mono starts playing once ALSA's half-second buffer is full, and the file plug-in
+            // writes the last buffer only when the device is closed.
+            Speak(66150);
             Load(new PlainMailItem(true));
-            Record();
+            Record(2000);
             Button("Play").Click();
-            // ALSA's file plug-in writes the last buffer when the device is closed, which Mono does
-            // when the finished player is collected.
             for (int i = 0; i < 50 && (!File.Exists(speaker) || new FileInfo(speaker).Length < spoken.Length / 2); i++)
             {
                 Thread.Sleep(100);
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
             }
             byte[] played = File.ReadAllBytes(speaker);
             File.Delete(speaker);
