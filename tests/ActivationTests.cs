@@ -101,6 +101,15 @@ namespace AudioOutlook.Tests
 
             Assert.StartsWith("https://order.shareit.com/cart/add?vendorid=VENDOR_ID", OpenedAddresses(() => Click(form, "cmdBuy")));
             Assert.True(form.IsDisposed);
+
+            form = new TrialReminderForm();
+            form.Show();
+            Assert.StartsWith("https://order.shareit.com/cart/add?vendorid=VENDOR_ID", OpenedAddresses(() =>
+            {
+                // A browser registered without quotes around its path.
+                Registry.ClassesRoot.CreateSubKey(@"htmlfile\shell\open\command").SetValue(null, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser.sh") + " %1");
+                Click(form, "cmdBuy");
+            }));
         }
 
         #endregion L4 buy now

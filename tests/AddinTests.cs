@@ -142,6 +142,24 @@ namespace AudioOutlook.Tests
         }
 
         [Fact]
+        public void ItemLoadDuringARecordingKeepsTheRecordingAndItsItem()
+        {
+            PlainMailItem mail = new PlainMailItem(true);
+            PlainMailItem shown = new PlainMailItem(true);
+            Load(mail);
+            Button("Record").Click();
+            Events.RaiseItemLoad(shown);
+            Assert.Equal(new[] { "Stop" }, EnabledButtons);
+            Thread.Sleep(700);
+            Button("Stop").Click();
+            Events.RaiseItemSend(mail);
+
+            Assert.Equal(HtmlSignature, mail.HTMLBody);
+            Assert.Equal("", shown.HTMLBody);
+            Assert.Equal(1, mail.Attachments.Count);
+        }
+
+        [Fact]
         public void ActiveInspectorIsTheHostsOrNull()
         {
             Assert.Null(module.GetActiveInspector());

@@ -139,7 +139,10 @@ namespace LicenseHelper
         {
             string key = @"htmlfile\shell\open\command";
             RegistryKey registryKey = Registry.ClassesRoot.OpenSubKey(key, false);
-            return ((string)registryKey.GetValue(null, null)).Split(new char[] { '"' })[1];
+            // The executable is the quoted start of the command, or its first word when it is not
+            // quoted.
+            string command = ((string)registryKey.GetValue(null, null)).Trim();
+            return command.StartsWith("\"") ? command.Split(new char[] { '"' })[1] : command.Split(new char[] { ' ' })[0];
         }
 
         #endregion Browser path

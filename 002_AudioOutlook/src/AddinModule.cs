@@ -363,10 +363,12 @@ namespace AudioOutlook
         }
 
         /// <summary>
-        /// The comparison is exact, ordinal and case-sensitive on Attachment.FileName.
+        /// The comparison is exact, ordinal and case-sensitive on Attachment.FileName, which holds
+        /// the file's name without its folder.
         /// </summary>
         private bool AttachmentExist(object currentItem, string filename)
         {
+            filename = Path.GetFileName(filename);
             if (currentItem is MailItem)
             {
                 MailItem mail = (MailItem)currentItem;
@@ -413,9 +415,11 @@ namespace AudioOutlook
                 waveSource.DataAvailable += new EventHandler<WaveInEventArgs>(waveSource_DataAvailable);
                 waveSource.RecordingStopped += new EventHandler<StoppedEventArgs>(waveSource_RecordingStopped);
 
-                // GetTempFileName creates a new unique .tmp file on each call, so every recording
-                // gets its own .wav path and an earlier one is not overwritten.
-                file = System.IO.Path.GetTempFileName().Replace(".tmp", ".wav");
+                // GetTempFileName creates a new unique .tmp file on each call; the recording takes
+                // its name with .wav, and the empty .tmp file is deleted.
+                string tempFile = System.IO.Path.GetTempFileName();
+                file = tempFile.Replace(".tmp", ".wav");
+                System.IO.File.Delete(tempFile);
                 // The writer is created before StartRecording because DataAvailable writes to it;
                 // a buffer that arrives while waveFile is null is dropped.
                 waveFile = new WaveFileWriter(file, waveSource.WaveFormat);
@@ -429,6 +433,19 @@ namespace AudioOutlook
             catch (System.Exception ex)
             {
                 Cursor.Current = Cursors.Default;
+                // A recording that fails to start releases its device and writer, and leaves no
+                // file behind.
+                if (waveSource != null)
+                {
+                    waveSource.Dispose();
+                    waveSource = null;
+                }
+                if (waveFile != null)
+                {
+                    waveFile.Dispose();
+                    waveFile = null;
+                    System.IO.File.Delete(file);
+                }
                 System.Windows.Forms.MessageBox.Show(ex.Message);
                 // The exception is rethrown after the message, so it also reaches Add-in Express.
                 throw;
@@ -502,11 +519,15 @@ namespace AudioOutlook
             try
             { 
                 // Buttons go back to Record-only for each loaded item before the per-item state is
-                // reset.
-                InitializeRibbon();
-                this.currentItem = item;
-                signatureIsSet = false;
-                file = "";
+                // reset; an item loaded while a recording is in progress (a selection change, a new
+                // mail) leaves the recording, its item and the buttons as they are.
+                if (waveSource == null)
+                {
+                    InitializeRibbon();
+                    this.currentItem = item;
+                    signatureIsSet = false;
+                    file = "";
+                }
 
                 // Nothing in this class sets Visible back to true, so the button stays hidden for
                 // the session once a licensed load has run.
@@ -591,6 +612,7 @@ namespace AudioOutlook
         {
 
             bool found = false;
+            filename = Path.GetFileName(filename);
             if (currentItem is AppointmentItem)
             {
                 found = false;
