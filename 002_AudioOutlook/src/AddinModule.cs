@@ -433,19 +433,11 @@ namespace AudioOutlook
             catch (System.Exception ex)
             {
                 Cursor.Current = Cursors.Default;
-                // A recording that fails to start releases its device and writer, and leaves no
-                // file behind.
-                if (waveSource != null)
-                {
-                    waveSource.Dispose();
-                    waveSource = null;
-                }
-                if (waveFile != null)
-                {
-                    waveFile.Dispose();
-                    waveFile = null;
+                // A recording that fails to start releases its device and writer as a stopped one
+                // does, and leaves no file behind.
+                waveSource_RecordingStopped(waveSource, null);
+                if (System.IO.File.Exists(file))
                     System.IO.File.Delete(file);
-                }
                 System.Windows.Forms.MessageBox.Show(ex.Message);
                 // The exception is rethrown after the message, so it also reaches Add-in Express.
                 throw;
