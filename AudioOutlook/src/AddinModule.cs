@@ -330,13 +330,10 @@ namespace AudioOutlook
         {
             try
             {
-                
-                // This local shadows the currentItem field; the item being sent comes from the
-                // event, not from the last loaded item.
-                object currentItem = e.Item;
-                if (currentItem is MailItem)
+                // The item being sent comes from the event, not from the last loaded item.
+                if (e.Item is MailItem)
                 {
-                    MailItem mail = (MailItem)currentItem;
+                    MailItem mail = (MailItem)e.Item;
                     // file is a single module-wide path that ItemLoad resets to "", and
                     // File.Exists("") is false, so nothing is attached until a recording has been
                     // made since the last item load.
@@ -345,13 +342,13 @@ namespace AudioOutlook
                 }
                 if (e.Item is AppointmentItem)
                 {
-                    AppointmentItem appointment = (AppointmentItem)currentItem;
+                    AppointmentItem appointment = (AppointmentItem)e.Item;
                     if (File.Exists(file) && !AttachmentExist(appointment, file))
                         appointment.Attachments.Add(file, Type.Missing, Type.Missing, "audio.wav");
                 }
                 if (e.Item is MeetingItem)
                 {
-                    MeetingItem meeting = (MeetingItem)currentItem;
+                    MeetingItem meeting = (MeetingItem)e.Item;
                     if (File.Exists(file) && !AttachmentExist(meeting, file))
                         meeting.Attachments.Add(file, Type.Missing, Type.Missing, "audio.wav");
                 }
@@ -372,30 +369,27 @@ namespace AudioOutlook
             if (currentItem is MailItem)
             {
                 MailItem mail = (MailItem)currentItem;
-                foreach (Attachment attach in ((_MailItem)mail).Attachments)
+                foreach (Attachment attach in mail.Attachments)
                 {
-                    string fileNameInned = attach.FileName;
-                    if (fileNameInned.Equals(filename))
+                    if (attach.FileName.Equals(filename))
                         return true;
                 }
             }
             else if (currentItem is AppointmentItem)
             {
                 AppointmentItem appointment = (AppointmentItem)currentItem;
-                foreach (Attachment attach in ((_AppointmentItem)appointment).Attachments)
+                foreach (Attachment attach in appointment.Attachments)
                 {
-                    string fileNameInned = attach.FileName;
-                    if (fileNameInned.Equals(filename))
+                    if (attach.FileName.Equals(filename))
                         return true;
                 }
             }
             else if (currentItem is MeetingItem)
             {
                 MeetingItem meeting = (MeetingItem)currentItem;
-                foreach (Attachment attach in ((_MeetingItem)meeting).Attachments)
+                foreach (Attachment attach in meeting.Attachments)
                 {
-                    string fileNameInned = attach.FileName;
-                    if (fileNameInned.Equals(filename))
+                    if (attach.FileName.Equals(filename))
                         return true;
                 }
             }
@@ -589,7 +583,7 @@ namespace AudioOutlook
             }
             catch (System.Exception exc)
             {
-                MessageBox.Show(@exc.Message + Environment.NewLine + @"Please contact ZalvaVan at support@audio-outlook.example for help with this issue.",
+                MessageBox.Show(exc.Message + Environment.NewLine + @"Please contact ZalvaVan at support@audio-outlook.example for help with this issue.",
                     "Unlicensed Audio Signature");
             }
 
@@ -609,9 +603,9 @@ namespace AudioOutlook
             {
                 found = false;
                 AppointmentItem appointment = (AppointmentItem)currentItem;
-                for (int i = 0; i < ((_AppointmentItem)appointment).Attachments.Count; i++)
+                for (int i = 0; i < appointment.Attachments.Count; i++)
                 {
-                    if (((_AppointmentItem)appointment).Attachments[i].FileName.Equals(filename))
+                    if (appointment.Attachments[i].FileName.Equals(filename))
                     {
                         found = true;
                         break;
@@ -619,20 +613,20 @@ namespace AudioOutlook
 
                 }
                 if (!found)
-                    ((_AppointmentItem)appointment).Attachments.Add(file, Type.Missing, Type.Missing, "audio.wav");
+                    appointment.Attachments.Add(file, Type.Missing, Type.Missing, "audio.wav");
             }
             else if (currentItem is MeetingItem)
             {
                 found = false;
                 MeetingItem meeting = (MeetingItem)currentItem;
-                for (int i = 0; i < ((_MeetingItem)meeting).Attachments.Count; i++)
+                for (int i = 0; i < meeting.Attachments.Count; i++)
                 {
-                    if (((_MeetingItem)meeting).Attachments[i].FileName.Equals(filename))
+                    if (meeting.Attachments[i].FileName.Equals(filename))
                         found = true;
 
                 }
                 if (!found)
-                    ((_MeetingItem)meeting).Attachments.Add(file, Type.Missing, Type.Missing, "audio.wav");
+                    meeting.Attachments.Add(file, Type.Missing, Type.Missing, "audio.wav");
             }
         }
 
