@@ -78,10 +78,10 @@ namespace LicenseHelper
 
         private void cmdBuy_Click(object sender, EventArgs e)
         {
-            Process a = new Process();
-            a.StartInfo.FileName = Utilities.GetDefaultBrowserPath();
-            a.StartInfo.Arguments = "https://order.shareit.com/cart/add?vendorid=VENDOR_ID&PRODUCT[PRODUCT_ID]=1&backlink=http%3A%2F%2Fwww.vendor.example";
-            a.Start();
+            Process browser = new Process();
+            browser.StartInfo.FileName = Utilities.GetDefaultBrowserPath();
+            browser.StartInfo.Arguments = "https://order.shareit.com/cart/add?vendorid=VENDOR_ID&PRODUCT[PRODUCT_ID]=1&backlink=http%3A%2F%2Fwww.vendor.example";
+            browser.Start();
             Close();
         }
 
